@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class EmptyCard : MonoBehaviour {
+
+	void Start () {
+	}
+
+	void Update () {
+	}
+}
