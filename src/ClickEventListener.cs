@@ -12,6 +12,7 @@ public class ClickEventListener : MonoBehaviour {
 	}
 
 	public void ClickEvent(){
+		TargetObjectClass.GetType().GetMethod(TargetEventName).Invoke(TargetObjectClass, null);
 	}
 
 }

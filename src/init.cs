@@ -16,7 +16,7 @@ public class init : MonoBehaviour {
 	void Update () {
 		if(GameData.instance.Prepare && Masters.instance.Loaded && !MovingToNext){
 			MovingToNext = true;
-			D.L("go to next scene {0}", NextScene);
+			D.L("go to next scene {0}", new object[] { NextScene });
 			if(Useful.ExistSave("battle")){
 
 				Application.LoadLevel ("main");

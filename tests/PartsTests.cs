@@ -1,0 +1,64 @@
+using System;
+using GooglePlayGames.Native;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class PartsTests {
+
+	[Fact]
+	public void AlertTextFollowsTheLanguage () {
+		Engine.Language = SystemLanguage.Japanese;
+		try {
+			using (Game g = TitleTests.Saved (u => u.Data.LastHero = "H0000002")) {
+				Assert.Contains ("title/LblAlert: 金貨が足りません", g.Do ("send title OpenMainConfirmPanel"));
+			}
+		} finally {
+			Engine.Language = SystemLanguage.English;
+		}
+	}
+
+	[Fact]
+	public void StartButtonOpensTheConfirmScreenWithTheGoldOfNow () {
+		using (Game g = new Game ()) {
+			UserData.instance.Data.Gold = 10;
+			Assert.Contains ("title/MainConfirmScreen/LblConfirmGold: 10", g.Do ("send BtnStart OnClickEvent"));
+			UserData.instance.Data.Gold = 1234;
+			Assert.Contains ("title/MainConfirmScreen/LblConfirmGold: 1,234", g.Do ("send title CloseMainConfirmPanel", "send BtnStart OnClickEvent"));
+		}
+	}
+
+	[Fact]
+	public void ExitButtonIsGoneOnAndroid () {
+		using (Game g = new Game ()) {
+			Assert.DoesNotContain ("BtnExit", g.Do ());
+		}
+	}
+
+	[Fact]
+	public void HelpButtonInTheBattleOpensTheHelpPage () {
+		using (Game g = new Game ()) {
+			g.Do ("send BtnStart OnClickEvent", "send title GoToMain", "wait 2", "send BtnHelp ClickEvent");
+			Assert.Contains ("[OpenURL] https://docs.google.com/", g.Output.ToString ());
+		}
+	}
+
+	[Fact]
+	public void SaveitHelperGivesBackWhatItSaved () {
+		using (new Game ()) {
+			SaveitHelper.Savedata ("slot1", "deck", new[] { "C0000001", "C1000007" });
+			Assert.Equal ("[\"C0000001\",\"C1000007\"]", ((JsonData)SaveitHelper.Loaddata ("slot1", "deck")).ToJson ());
+			PreviewLabs.PlayerPrefs.FilePath = PreviewLabs.PlayerPrefs.FilePath;	// read the file again
+			Assert.Equal ("[\"C0000001\",\"C1000007\"]", ((JsonData)SaveitHelper.Loaddata ("slot1", "deck")).ToJson ());
+			Assert.Null (SaveitHelper.Loaddata ("slot2", "deck"));
+		}
+	}
+
+	[Fact]
+	public void AppStateClientRefusesEveryCallWithItsMessage () {
+		UnsupportedAppStateClient c = new UnsupportedAppStateClient ("no app state here");
+		Assert.Equal ("no app state here", Assert.Throws<NotImplementedException> (() => c.LoadState (0, null)).Message);
+		Assert.Equal ("no app state here", Assert.Throws<NotImplementedException> (() => c.UpdateState (0, new byte[0], null)).Message);
+		Assert.Throws<ArgumentNullException> (() => new UnsupportedAppStateClient (null));
+	}
+}
