@@ -83,7 +83,9 @@ public class BattleTests {
 			for (int i = 0; i < 5; i++) {
 				g.Do ("send BattleData/CardHands/" + i + " ClickEvent");
 			}
-			string screen = g.Do ("send BattleData OnClickAct", "wait 2");
+			B.OnClickAct ();
+			Assert.Contains ("BattleData/EnemyPopup/PopText(Clone): <color=red>-2</color>", g.Player.Show ());
+			string screen = g.Do ("wait 2");
 			Assert.Contains ("BattleData/LblEnemyHP: HP 7/10", screen);
 			Assert.Contains ("BattleData/LblPlayerHP: HP 6/10", screen);
 			Assert.Contains ("BattleData/LblEnemyTurn: Acts in 1", screen);

@@ -61,4 +61,16 @@ public class PartsTests {
 		Assert.Equal ("no app state here", Assert.Throws<NotImplementedException> (() => c.UpdateState (0, new byte[0], null)).Message);
 		Assert.Throws<ArgumentNullException> (() => new UnsupportedAppStateClient (null));
 	}
+
+	[Fact]
+	public void AsyncManagerRunsEachAddedActionOnceInTheNextFrame () {
+		using (new Game ()) {
+			int ran = 0;
+			AsyncManager.AddAction (() => ran++);
+			Assert.Equal (0, ran);
+			Engine.Frame ();
+			Engine.Frame ();
+			Assert.Equal (1, ran);
+		}
+	}
 }

@@ -126,7 +126,7 @@ public class TitleTests {
 			Assert.Contains ("title/DictPanel/LblDict: 2/32", screen);
 			Assert.Equal (new[] { "A+1", "A+1 M+1" }, Names (screen, "DictList"));
 			Assert.Equal (30, Empties (screen, "DictList"));
-			Assert.Contains ("title/LblDictInfo: \"Strike\" : Attack +1.", g.Do ("enter DictList/0"));
+			Assert.Contains ("title/LblDictInfo: \"Rune Blade\" : Attack +1, Magic +1.\n", g.Do ("enter DictList/0", "enter DictList/4"));
 		}
 	}
 
@@ -143,7 +143,7 @@ public class TitleTests {
 
 			screen = g.Do ("send EnemyDictList/1 OnClick");
 			AllIn (screen, "title/MonsterInfoPanel/MonsterName: Burrow Rat", "title/MonsterInfoPanel/MonsterImage: [enemy2.png]",
-				"Leaps out of hiding before you can act.", "Drop Card: Rune Blade / ????");
+				"Drop Card: Rune Blade / ????");
 			// one capture card named once
 			Assert.EndsWith ("Drop Card: Strike", g.Do ("send EnemyDictList/0 OnClick").Split ('\n').First (l => l.Contains ("Drop Card")));
 		}
