@@ -1,5 +1,4 @@
 // Stand-in for the game's Unity scenes and prefabs: the plainest objects that let every job of the scripts run.
-using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -37,7 +36,7 @@ public static class Scenes {
 		t.EnemyIconPrefab.AddComponent<MonsterIcon> ();
 		Child (t.EnemyIconPrefab, "Icon").AddComponent<RawImage> ();
 		t.EmptyEnemyIconPrefab = Label (Engine.NewPrefab ("EmptyMonsterIcon"), "?");
-		// DefaultCards と DefaultCardsGrid は空のまま：title は PreparePanel の中から探す
+		// DefaultCards and DefaultCardsGrid stay empty: title finds them in the PreparePanel.
 		Fill (t, "DefaultCards", "DefaultCardsGrid");
 		Nest (go, "DictPanel", "DictList", "LblDict");
 		Nest (go, "EnemyDictPanel", "EnemyDictList", "LblDictEnemy");
@@ -105,7 +104,7 @@ public static class Scenes {
 		Label (Child (banner, "LblDungeonName"), "").AddComponent<SetValueOnEnable> ().ThisType = SetValueOnEnable.ObjectType.DUNGEON_NAME;
 	}
 
-	// カードの見た目：ロック、動かす中身（背景、アイコン、名前）、使用不可、値段
+	// A card: its lock, the inside that moves (back, icon, name), the disabled cover and the price.
 	static GameObject CardPrefab (bool button, bool price) {
 		GameObject go = Engine.NewPrefab ("Card");
 		Fill (go.AddComponent<Card> (), "ThisCard", price ? "" : "LblPrice");
