@@ -43,12 +43,12 @@ public class BattleTests {
 				UserData.instance.Data.Gold = 5;
 				UserData.instance.Data.SelectedCards.Add ("C1000016");
 				string screen = g.Do ("send BtnStart OnClickEvent", "set DungeonCombo " + dungeon, "send title GoToMain");
-				Assert.Contains ("BattleData/LblFloor: 1F / 5F", screen);
-				Assert.Contains ("BattleData/LblEnemyName: Puddle Slime", screen);
-				Assert.Contains ("BattleData/LblEnemyHP: HP 10/10", screen);
-				Assert.Contains ("BattleData/LblEnemyTurn: Acts in 2", screen);
-				Assert.Contains ("BattleData/LblPlayerHP: HP 10/10", screen);
-				Assert.Contains ("BattleData/HeroImage: [hero1.png]", screen);
+				Game.AllIn (screen, "BattleData/LblFloor: 1F / 5F",
+					"BattleData/LblEnemyName: Puddle Slime",
+					"BattleData/LblEnemyHP: HP 10/10",
+					"BattleData/LblEnemyTurn: Acts in 2",
+					"BattleData/LblPlayerHP: HP 10/10",
+					"BattleData/HeroImage: [hero1.png]");
 				Assert.Contains ("Banner/LblDungeonName: " + (dungeon == 0 ? "Mossy Cave" : "Barehand Crypt"), screen);
 				Assert.Equal (5, B.CardHands.GetComponentsInChildren<Card> ().Length);
 				// D0000003 has NoAdd: the chosen card stays out and costs nothing
@@ -86,11 +86,11 @@ public class BattleTests {
 			B.OnClickAct ();
 			Assert.Contains ("BattleData/EnemyPopup/PopText(Clone): <color=red>-2</color>", g.Player.Show ());
 			string screen = g.Do ("wait 2");
-			Assert.Contains ("BattleData/LblEnemyHP: HP 7/10", screen);
-			Assert.Contains ("BattleData/LblPlayerHP: HP 6/10", screen);
-			Assert.Contains ("BattleData/LblEnemyTurn: Acts in 1", screen);
-			Assert.Contains ("Puddle Slime <color=#F99>HP -2</color>", screen);
-			Assert.Contains ("Puddle Slime <color=#09F>HP -1</color>", screen);
+			Game.AllIn (screen, "BattleData/LblEnemyHP: HP 7/10",
+				"BattleData/LblPlayerHP: HP 6/10",
+				"BattleData/LblEnemyTurn: Acts in 1",
+				"Puddle Slime <color=#F99>HP -2</color>",
+				"Puddle Slime <color=#09F>HP -1</color>");
 			Assert.Contains ("[sound] SEAttack", g.Output.ToString ());
 			Assert.Equal (5, B.EffectIcons.transform.childCount);
 			Assert.Equal (5, B.CardHands.transform.childCount);
@@ -99,8 +99,8 @@ public class BattleTests {
 
 			// 2ターン目：ガード1だけで受けると2ダメージが1になる。選ばなかったカードは捨て札へ
 			screen = g.Do ("send " + Hand ("C0000004") + " ClickEvent", "send BattleData OnClickAct", "wait 2");
-			Assert.Contains ("BattleData/LblPlayerHP: HP 5/10", screen);
-			Assert.Contains ("BattleData/LblEnemyTurn: Acts in 2", screen);
+			Game.AllIn (screen, "BattleData/LblPlayerHP: HP 5/10",
+				"BattleData/LblEnemyTurn: Acts in 2");
 			Assert.Equal (5, B.PlayerBattler.HandCards ().Length);
 			Assert.Equal (0, B.PlayerBattler.UsedCards ().Length + B.PlayerBattler.PileCards ().Length);
 		}
@@ -203,9 +203,9 @@ public class BattleTests {
 			Play (g, "C1000025");
 			Assert.Contains ("BattleData/TipsText: You have conquered Mossy Cave!", g.Do ("click TreasureCards/0", "click TreasureCards/0"));
 			string screen = g.Do ("wait 2", "send title SetUserAnalytics");
-			Assert.Contains ("title/LblBestScore: 5F", screen);
-			Assert.Contains ("title/LblGold: 5", screen);
-			Assert.Contains ("had conquered <color=#F99>Mossy Cave</color>", screen);
+			Game.AllIn (screen, "title/LblBestScore: 5F",
+				"title/LblGold: 5",
+				"had conquered <color=#F99>Mossy Cave</color>");
 		}
 	}
 
@@ -216,11 +216,11 @@ public class BattleTests {
 			Assert.Contains ("BattleData/TipsText: You fell at 3F...", screen);
 			Assert.False (Useful.ExistSave ("battle"));
 			screen = g.Do ("wait 2", "send title SetUserAnalytics");
-			Assert.Contains ("title/LblBestScore: 2F", screen);
-			Assert.Contains ("title/LblGold: 2", screen);
-			Assert.Contains ("title/BtnAd: Ad: +10 gold", screen);
-			Assert.Contains ("title/Tutorial10: ", screen);
-			Assert.Contains ("had slain by <color=#F99>Puddle Slime</color> at <color=#99F>Mossy Cave</color> <color=#F9F>3F</color>", screen);
+			Game.AllIn (screen, "title/LblBestScore: 2F",
+				"title/LblGold: 2",
+				"title/BtnAd: Ad: +10 gold",
+				"title/Tutorial10: ",
+				"had slain by <color=#F99>Puddle Slime</color> at <color=#99F>Mossy Cave</color> <color=#F9F>3F</color>");
 			Assert.Contains ("[social] ReportScore 2 LEADERBOARD_D0000001", g.Output.ToString ());
 			g.Restart ();
 			Assert.Contains ("title/LblBestScore: 2F", g.Do ());
@@ -231,9 +231,9 @@ public class BattleTests {
 	public void ARunLeftMidWayResumesAtTheSavedFloorWithTheSavedDeckAndHP () {
 		using (Game g = Resume ("D0000002", 3, 7, "C0000001", "C0000002", "C0000003", "C0000004", "C0000005", "C1000001")) {
 			string screen = g.Do ();
-			Assert.Contains ("BattleData/LblFloor: 3F / 6F", screen);
-			Assert.Contains ("BattleData/LblPlayerHP: HP 7/10", screen);
-			Assert.Contains ("Banner/LblDungeonName: Amber Woods", screen);
+			Game.AllIn (screen, "BattleData/LblFloor: 3F / 6F",
+				"BattleData/LblPlayerHP: HP 7/10",
+				"Banner/LblDungeonName: Amber Woods");
 			Assert.Equal (new[] { "C0000001", "C0000002", "C0000003", "C0000004", "C0000005", "C1000001" }, B.PlayerBattler.AllCards ().Select (c => c.ThisMaster.Data.id).OrderBy (id => id));
 		}
 	}

@@ -37,6 +37,12 @@ public sealed class Game : IDisposable {
 		return Player.Show ();
 	}
 
+	public static void AllIn (string screen, params string[] parts) {
+		foreach (string p in parts) {
+			Assert.Contains (p, screen);
+		}
+	}
+
 	public void Dispose () {
 		File.Delete (save);
 	}

@@ -31,12 +31,6 @@ public class TitleTests {
 		return Regex.Matches (screen, "/" + list + "/[^/]+: \\?\n").Count;
 	}
 
-	static void AllIn (string screen, params string[] parts) {
-		foreach (string p in parts) {
-			Assert.Contains (p, screen);
-		}
-	}
-
 	[Fact]
 	public void InitLoadsSaveAndServerThenTitleShowsLabelsAdHelpAndBanner () {
 		using (Game g = new Game ()) {
@@ -47,7 +41,7 @@ public class TitleTests {
 			UserData.instance.Data.AdVisible = true;
 			GameData.instance.SaveUser ();
 			g.Restart ();
-			AllIn (g.Do (), "title/LblGold: 1,234", "title/LblCost: -3", "title/LblBestScore: 7F", "title/BtnAd: Ad: +10 gold",
+			Game.AllIn (g.Do (), "title/LblGold: 1,234", "title/LblCost: -3", "title/LblBestScore: 7F", "title/BtnAd: Ad: +10 gold",
 				"title/BtnHelp: Help", "title/PRPanel/PRImage: [banner.png]");
 
 			string screen = g.Do ("send title OpenAd");
@@ -80,7 +74,7 @@ public class TitleTests {
 			string screen = g.Do ("send title OpenPrepare");
 			Assert.Equal (1, loading.Enabled);
 			Assert.False (loading.gameObject.activeSelf);
-			AllIn (screen, "PreparePanel(Clone)/LblHeroName: Apprentice Swordsman", "PreparePanel(Clone)/LblHeroDesc: Starts with a balanced basic deck.",
+			Game.AllIn (screen, "PreparePanel(Clone)/LblHeroName: Apprentice Swordsman", "PreparePanel(Clone)/LblHeroDesc: Starts with a balanced basic deck.",
 				"PreparePanel(Clone)/HeroImage: [hero1.png]", "title/Tutorial8: ");
 			Assert.Empty (Names (screen, "AddCards"));
 			Assert.Equal (new[] { "A+10*", "H+10", "A+2", "HP+6", "Ax2" }, Names (screen, "AddStock"));
@@ -103,12 +97,12 @@ public class TitleTests {
 	[Fact]
 	public void HeroesAreListedPickedShownWithTheirDeckAndClosed () {
 		using (Game g = new Game ()) {
-			AllIn (g.Do ("send title OpenPrepare", "send PreparePanel/0 OpenHero"), "HeroList/0/LblName: Apprentice Swordsman",
+			Game.AllIn (g.Do ("send title OpenPrepare", "send PreparePanel/0 OpenHero"), "HeroList/0/LblName: Apprentice Swordsman",
 				"HeroList/1/LblName: Wandering Mage", "HeroList/1/LblCost: 3");
 
 			string screen = g.Do ("send HeroList/1 OnClickSelect");
 			Assert.Equal ("H0000002", UserData.instance.Data.LastHero);
-			AllIn (screen, "title/LblCost: -3", "PreparePanel(Clone)/LblHeroName: Wandering Mage", "PreparePanel(Clone)/HeroImage: [hero2.png]");
+			Game.AllIn (screen, "title/LblCost: -3", "PreparePanel(Clone)/LblHeroName: Wandering Mage", "PreparePanel(Clone)/HeroImage: [hero2.png]");
 			Assert.DoesNotContain ("HeroList", screen);
 
 			screen = g.Do ("send HeroList/1 OnOpenDeck");
@@ -138,11 +132,11 @@ public class TitleTests {
 			UserData.instance.AddDict ("C0000001");
 			UserData.instance.AddDict ("C0000005");
 			string screen = g.Do ("send title OpenDictEnemy", "wait 1");
-			AllIn (screen, "title/EnemyDictPanel/LblDictEnemy: 2/21", "EnemyDictList/1/Icon: [enemy2.png]");
+			Game.AllIn (screen, "title/EnemyDictPanel/LblDictEnemy: 2/21", "EnemyDictList/1/Icon: [enemy2.png]");
 			Assert.Equal (19, Empties (screen, "EnemyDictList"));
 
 			screen = g.Do ("send EnemyDictList/1 OnClick");
-			AllIn (screen, "title/MonsterInfoPanel/MonsterName: Burrow Rat", "title/MonsterInfoPanel/MonsterImage: [enemy2.png]",
+			Game.AllIn (screen, "title/MonsterInfoPanel/MonsterName: Burrow Rat", "title/MonsterInfoPanel/MonsterImage: [enemy2.png]",
 				"Drop Card: Rune Blade / ????");
 			// one capture card named once
 			Assert.EndsWith ("Drop Card: Strike", g.Do ("send EnemyDictList/0 OnClick").Split ('\n').First (l => l.Contains ("Drop Card")));
@@ -153,7 +147,7 @@ public class TitleTests {
 	public void PlayRecordShowsTheAnalytics () {
 		using (Game g = new Game ()) {
 			UserData.instance.AddPlayRecord ("H0000001", "E0000001", 2, "D0000002", Masters.instance.Dungeons[1]);
-			AllIn (g.Do ("send title SetUserAnalytics"), "title/LblUserAnalytics: <color=#FFD700>[Mossy Cave]</color>",
+			Game.AllIn (g.Do ("send title SetUserAnalytics"), "title/LblUserAnalytics: <color=#FFD700>[Mossy Cave]</color>",
 				"[Amber Woods]</color><color=#F99>Cleared Floor Sum:</color>2 <color=#99F>Played Count:</color>1");
 		}
 	}
@@ -171,7 +165,7 @@ public class TitleTests {
 			Assert.DoesNotContain ("LblAlert", g.Do ("wait 5"));
 
 			UserData.instance.Data.Gold = 4;
-			AllIn (g.Do ("send title OpenMainConfirmPanel"), "title/MainConfirmScreen/LblConfirmHero: Wandering Mage",
+			Game.AllIn (g.Do ("send title OpenMainConfirmPanel"), "title/MainConfirmScreen/LblConfirmHero: Wandering Mage",
 				"title/MainConfirmScreen/HeroImageConfirm: [hero2.png]", "Additional Cards: Gather Strength", "Cost: <color=red>4</color>Gold",
 				"title/MainConfirmScreen/DungeonCombo: Mossy Cave [5 floors]");
 			Assert.DoesNotContain ("MainConfirmScreen", g.Do ("send title CloseMainConfirmPanel"));
@@ -214,7 +208,7 @@ public class TitleTests {
 	public void RankingAchievementsHelpAndPRLinkReachTheServices () {
 		using (Game g = new Game ()) {
 			g.Do ("send title OpenRanking", "send title OpenAchieve", "send title OpenHelp", "send title OpenPRURL");
-			AllIn (g.Output.ToString (), "[social] ShowLeaderboardUI", "[social] ShowAchievementsUI", "[OpenURL] https://help.example/guide/pub",
+			Game.AllIn (g.Output.ToString (), "[social] ShowLeaderboardUI", "[social] ShowAchievementsUI", "[OpenURL] https://help.example/guide/pub",
 				"[OpenURL] https://pr.example/");
 		}
 	}
@@ -263,7 +257,7 @@ public class TitleTests {
 			UserData.instance.AddPlayRecord ("H0000002", "E0000001", 3, "D0000002", d[1]);
 			UserData.instance.AddPlayRecord ("H0000002", "E0000001", 4, "D0000002", d[1]);
 			string s = UserData.instance.AnalyticsString ();
-			AllIn (s, Bucket ("Mossy Cave", 5, 2, 2), Bucket ("Amber Woods", 7, 2, 4), Bucket ("Barehand Crypt", 0, 0, 0),
+			Game.AllIn (s, Bucket ("Mossy Cave", 5, 2, 2), Bucket ("Amber Woods", 7, 2, 4), Bucket ("Barehand Crypt", 0, 0, 0),
 				Hero ("Apprentice Swordsman", 5, 2, 2, 4), Hero ("Wandering Mage", 7, 2, 4, 4));
 		}
 	}
