@@ -276,7 +276,7 @@ public class BattleData : MonoBehaviour {
 
 	IEnumerator EndTurn () {
 		BattlerData P = PlayerBattler, E = EnemyBattler;
-		if (P.PoisonTurn > 0 && P.PoisonDamage > 0) {
+		if (P.HP > 0 && P.PoisonTurn > 0 && P.PoisonDamage > 0) {
 			P.PoisonDamaged (P.PoisonDamage);
 			yield return new WaitForSeconds (0.3f);
 		}

@@ -212,6 +212,9 @@ public class BattleTests {
 	[Fact]
 	public void WhenTheHeroFallsTheRunIsRecordedAndTheTitleShowsIt () {
 		using (Game g = Resume ("D0000001", 3, 1, "C0000002", "C0000002", "C0000002", "C0000002", "C0000002")) {
+			// poison leaves him at 1 HP, but a poisoned hero brought to 0 by the enemy falls
+			B.PlayerBattler.PoisonDamage = 2;
+			B.PlayerBattler.PoisonTurn = 5;
 			string screen = g.Do ("send BattleData OnClickAct", "send BattleData OnClickAct");
 			Assert.Contains ("BattleData/TipsText: You fell at 3F...", screen);
 			Assert.False (Useful.ExistSave ("battle"));

@@ -47,9 +47,11 @@ public class PartsTests {
 	public void SaveitHelperGivesBackWhatItSaved () {
 		using (new Game ()) {
 			SaveitHelper.Savedata ("slot1", "deck", new[] { "C0000001", "C1000007" });
+			SaveitHelper.Savedata ("slot1", "hero", "H0000002");
 			Assert.Equal ("[\"C0000001\",\"C1000007\"]", ((JsonData)SaveitHelper.Loaddata ("slot1", "deck")).ToJson ());
 			PreviewLabs.PlayerPrefs.FilePath = PreviewLabs.PlayerPrefs.FilePath;	// read the file again
 			Assert.Equal ("[\"C0000001\",\"C1000007\"]", ((JsonData)SaveitHelper.Loaddata ("slot1", "deck")).ToJson ());
+			Assert.Equal ("H0000002", SaveitHelper.Loaddata ("slot1", "hero").ToString ());
 			Assert.Null (SaveitHelper.Loaddata ("slot2", "deck"));
 		}
 	}
