@@ -17,14 +17,20 @@ public class AsyncManager : MonoBehaviour {
 
 	void Update () {
 		if (ActionList.Count > 0) {
-			ActionList.ForEach ((Action act) => {
+			List<Action> Actions;
+			lock (ActionList) {
+				Actions = new List<Action> (ActionList);
+				ActionList.Clear();
+			}
+			Actions.ForEach ((Action act) => {
 				act();
 			});
-			ActionList.Clear();
 		}
 	}
 
 	public static void AddAction (Action Act) {
-		instance.ActionList.Add (Act);
+		lock (instance.ActionList) {
+			instance.ActionList.Add (Act);
+		}
 	}
 }

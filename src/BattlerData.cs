@@ -538,10 +538,10 @@ public class BattlerData : MonoBehaviour {
 	/// </summary>
 	public void ShuffleUsedToPile() {
 		var cs = UsedCards ().Concat(PileCards ()).ToList ();
-		cs.Sort((CardData x, CardData y) => {
-			int i = Random.Range(-1, 2);
+		cs = cs.OrderBy((CardData x) => {
+			float i = Random.Range(0f, 1f);
 			return i;
-		});
+		}).ToList ();
 		foreach (var c in cs) {
 			c.transform.parent = Shuffling.transform;
 		}
@@ -555,10 +555,10 @@ public class BattlerData : MonoBehaviour {
 	/// </summary>
 	public void ShufflePile() {
 		var cs = PileCards ().ToList ();
-		cs.Sort((CardData x, CardData y) => {
-			int i = Random.Range(-1, 2);
+		cs = cs.OrderBy((CardData x) => {
+			float i = Random.Range(0f, 1f);
 			return i;
-		});
+		}).ToList ();
 		foreach (var c in cs) {
 			c.transform.parent = Shuffling.transform;
 		}

@@ -52,7 +52,7 @@ public class EnemyMaster : MonoBehaviour {
 	}
 
 	public string ThisDesc(){
-		return GameData.IsJp () ? Data.Desc : string.Empty;
+		return GameData.IsJp () ? Data.Desc : Data.Desc_en;
 	}
 
     public CardMaster CaptureItem()

@@ -241,8 +241,8 @@ public class Masters : MonoBehaviour {
 			rare [5] = Useful.IntRange (0, rare [5] + CALO, 4);
 		}
 		if (Present > 0) {
-			rare [2] = Useful.IntRange (0, rare [4] + Present, 4);
-			rare [3] = Useful.IntRange (0, rare [4] + Present, 4);
+			rare [2] = Useful.IntRange (0, rare [2] + Present, 4);
+			rare [3] = Useful.IntRange (0, rare [3] + Present, 4);
 			rare [4] = Useful.IntRange (0, rare [4] + Present, 4);
 			rare [5] = Useful.IntRange (0, rare [5] + Present, 4);
 		}

@@ -9,7 +9,7 @@ public class PopText : MonoBehaviour {
 	void Start () {
 		rectra = GetComponent<RectTransform>();
 
-		iTween.ValueTo(gameObject,iTween.Hash("from",0,"to",100,"easing",iTween.EaseType.linear,"time",1,"onupdate","PositionMove"));
+		iTween.ValueTo(gameObject,iTween.Hash("from",0,"to",100,"easetype",iTween.EaseType.linear,"time",1,"onupdate","PositionMove"));
 		StartCoroutine (WaitForEnd());
 	}
 

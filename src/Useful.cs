@@ -38,12 +38,12 @@ public class Useful
         return value > 0 ? "+" + value : value.ToString();
     }
 
-    public static float Tick()
+    public static long Tick()
     {
         return DateTime.Now.Ticks/10000000;
     }
 
-    public static float Tick(DateTime time)
+    public static long Tick(DateTime time)
     {
         var tick = time.Ticks;
         return tick/10000000;

@@ -107,8 +107,8 @@ public class UserData : MonoBehaviour {
 		Data.EnemyDict = new List<string>();
 		Data.AdVisible = false;
 
-		Data.DefeatFloor = Data.DefeatFloor1 = Data.DefeatFloor2 = Data.DefeatFloor3 = 0;
-		Data.ChallengeCount = Data.ChallengeCount1 = Data.ChallengeCount2 = Data.ChallengeCount3 = 0;
+		Data.DefeatFloor = Data.DefeatFloor1 = Data.DefeatFloor2 = Data.DefeatFloor3 = Data.DefeatFloor4 = Data.DefeatFloor5 = Data.DefeatFloor6 = Data.DefeatFloor7 = 0;
+		Data.ChallengeCount = Data.ChallengeCount1 = Data.ChallengeCount2 = Data.ChallengeCount3 = Data.ChallengeCount4 = Data.ChallengeCount5 = Data.ChallengeCount6 = Data.ChallengeCount7 = 0;
 
 		Data.PlayedHero = new Dictionary<string, int>();
 		Data.HeroFloorSum = new Dictionary<string, int>();

@@ -75,6 +75,7 @@ public class title : MonoBehaviour {
 
 
 	private int PlayCost;
+	private Coroutine DictLoading, EnemyDictLoading;
 
 
 
@@ -137,6 +138,11 @@ public class title : MonoBehaviour {
 			return;
 		}
 
+		PlayCost = UserData.instance.ThisPlayCost (Masters.instance.Dungeons[DungeonCombo.SelectedIndex]);
+		if (PlayCost > UserData.instance.Data.Gold) {
+			OpenMainConfirmPanel ();
+			return;
+		}
 		SetLblAlertAlpha (0);
 		if (PlayCost > 0) {
 			PlayBuy ();
@@ -205,7 +211,8 @@ public class title : MonoBehaviour {
 		DictList.GetComponent<RectTransform> ().sizeDelta = new Vector2 (700, RowsNum * 107);
 		DictList.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (350, -RowsNum * 53.5f);
 
-		StartCoroutine (_LoadDictCard ());
+		if (DictLoading != null) StopCoroutine (DictLoading);
+		DictLoading = StartCoroutine (_LoadDictCard ());
 	}
 
 	IEnumerator _LoadDictCard () {
@@ -244,7 +251,8 @@ public class title : MonoBehaviour {
 		EnemyDictList.GetComponent<RectTransform> ().sizeDelta = new Vector2 (700, RowsNum * 100);
 		EnemyDictList.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (350, -RowsNum * 50);
 
-		StartCoroutine (_LoadDictEnemy ());
+		if (EnemyDictLoading != null) StopCoroutine (EnemyDictLoading);
+		EnemyDictLoading = StartCoroutine (_LoadDictEnemy ());
 	}
 
 	IEnumerator _LoadDictEnemy () {
@@ -409,7 +417,7 @@ public class title : MonoBehaviour {
 		AudioSource.PlayClipAtPoint (SECancel, Vector3.zero, UserData.instance.SEVolume());
 	}
 	public void PlayGold () {
-		AudioSource.PlayClipAtPoint (SEBuy, Vector3.zero, UserData.instance.SEVolume());
+		AudioSource.PlayClipAtPoint (SEGold, Vector3.zero, UserData.instance.SEVolume());
 	}
 
 

@@ -238,6 +238,18 @@ public class BattleTests {
 				"BattleData/LblPlayerHP: HP 7/10",
 				"Banner/LblDungeonName: Amber Woods");
 			Assert.Equal (new[] { "C0000001", "C0000002", "C0000003", "C0000004", "C0000005", "C1000001" }, B.PlayerBattler.AllCards ().Select (c => c.ThisMaster.Data.id).OrderBy (id => id));
+			// shuffled back into the pile, the bottom card of six stays at the bottom about one time in six
+			foreach (CardData c in B.PlayerBattler.HandCards ()) {
+				B.PlayerBattler.Discard (c);
+			}
+			B.PlayerBattler.ShuffleUsedToPile ();
+			int kept = 0;
+			for (int i = 0; i < 300; i++) {
+				CardData last = B.PlayerBattler.PileCards ().Last ();
+				B.PlayerBattler.ShufflePile ();
+				kept += B.PlayerBattler.PileCards ().Last () == last ? 1 : 0;
+			}
+			Assert.InRange (kept, 25, 80);
 		}
 	}
 

@@ -73,6 +73,21 @@ public class PartsTests {
 			Engine.Frame ();
 			Engine.Frame ();
 			Assert.Equal (1, ran);
+			// an action that adds another, and one that throws, still run once each
+			int thrown = 0;
+			AsyncManager.AddAction (() => AsyncManager.AddAction (() => ran++));
+			AsyncManager.AddAction (() => { thrown++; throw new InvalidOperationException (); });
+			Engine.Frame ();
+			Engine.Frame ();
+			Engine.Frame ();
+			Assert.Equal (2, ran);
+			Assert.Equal (1, thrown);
 		}
+	}
+
+	[Fact]
+	public void UsefulTickCountsWholeSeconds () {
+		DateTime t = new DateTime (2026, 12, 18, 13, 0, 0);
+		Assert.Equal (1, Useful.Tick (t.AddSeconds (1)) - Useful.Tick (t));
 	}
 }

@@ -177,6 +177,18 @@ public class TitleTests {
 			Assert.Contains ("\"Gold\":1,", Useful.LoadJson ("userdata"));
 			Assert.Contains ("[sound] SEBuy", g.Output.ToString ());
 		}
+		// opened for the third dungeon at 3 gold, then switched to the first, which costs 4
+		using (Game g = Saved (u => {
+			u.Data.LastHero = "H0000002";
+			u.Data.SelectedCards.Add ("C1000007");
+			u.Data.Gold = 3;
+		})) {
+			g.Do ("set DungeonCombo 2", "send title SetLabels", "send title OpenMainConfirmPanel", "set DungeonCombo 0");
+			string screen = g.Do ("send title GoToMain");
+			Assert.Contains ("title/LblAlert: Not enough gold.", screen);
+			Assert.Contains ("title/MainConfirmScreen", screen);
+			Assert.Equal (3, UserData.instance.Data.Gold);
+		}
 	}
 
 	[Fact]

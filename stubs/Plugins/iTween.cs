@@ -16,7 +16,7 @@ public class iTween : MonoBehaviour {
 		return h;
 	}
 
-	// Ease keys ("easing", "easetype") are accepted and ignored: the values are always linear.
+	// The ease key ("easetype") is accepted and ignored: the values are always linear.
 	public static void ValueTo(GameObject target, Hashtable args) {
 		var t = target.AddComponent<iTween>();
 		t.from = Convert.ToSingle(args["from"]);

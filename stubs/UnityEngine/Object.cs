@@ -215,6 +215,7 @@ namespace UnityEngine {
 			c.Step();
 			return c;
 		}
+		public void StopCoroutine(Coroutine routine) { routine.done = true; }
 	}
 
 	public class ScriptableObject : Object { }
