@@ -130,8 +130,8 @@ public class Card : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, I
 		if(BattleData.instance!=null){
 			BattleData.instance.TipsText.text = "\"" + ThisCard.ThisMaster.ThisName() + "\" : " + ThisCard.ThisMaster.ThisDesc();
 		}
-		if(title.insntance != null){
-			title.insntance.LblDictInfo.text = "\"" + ThisCard.ThisMaster.ThisName() + "\" : " + ThisCard.ThisMaster.ThisDesc();
+		if(title.instance != null){
+			title.instance.LblDictInfo.text = "\"" + ThisCard.ThisMaster.ThisName() + "\" : " + ThisCard.ThisMaster.ThisDesc();
 		}
 	}
 

@@ -20,8 +20,8 @@ public class MonsterIcon : MonoBehaviour {
 		StartCoroutine(Master.SetIcon(GetComponentInChildren<UnityEngine.UI.RawImage>(),0.75f));
 	}
 	public void OnClick(){
-		if(title.insntance != null){
-			title.insntance.OpenMonsterInfo(ThisMaster);
+		if(title.instance != null){
+			title.instance.OpenMonsterInfo(ThisMaster);
 		}
 	}
 }

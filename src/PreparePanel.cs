@@ -87,18 +87,18 @@ public class PreparePanel : MonoBehaviour {
 
     public void AddCard(CardData ThisCard)
     {
-        title.insntance.PlayBuy();
+        title.instance.PlayBuy();
         UserData.instance.Data.SelectedCards.Add(ThisCard.ThisMaster.Data.id);
-        title.insntance.SetLabels();
+        title.instance.SetLabels();
         // Rebuild after changing the selection so both grids reflect it.
         SetSelectedCardInfo();
     }
 
     public void RemoveCard(CardData ThisCard)
     {
-        title.insntance.PlayCancel();
+        title.instance.PlayCancel();
         UserData.instance.Data.SelectedCards.Remove(ThisCard.ThisMaster.Data.id);
-        title.insntance.SetLabels();
+        title.instance.SetLabels();
         SetSelectedCardInfo();
     }
 
@@ -117,11 +117,11 @@ public class PreparePanel : MonoBehaviour {
 
     public void SelectHero(HeroMaster Master)
     {
-        title.insntance.PlayTap();
+        title.instance.PlayTap();
         HeroScreen.SetActive(false);
         // LastHero must be set before SetHeroInfo, which reads it.
         UserData.instance.Data.LastHero = Master.Data.id;
-        title.insntance.SetLabels();
+        title.instance.SetLabels();
         SetHeroInfo();
     }
 

@@ -20,7 +20,7 @@ public class TitleEventListener : MonoBehaviour {
 	{
 
 		foreach(string Event in EventName){
-			title.insntance.SendMessage(Event);
+			title.instance.SendMessage(Event);
 		}
 		
 	}

@@ -17,7 +17,7 @@ public class UILoader : MonoBehaviour {
 
 	public void Open(System.Action LF = null)
 	{
-		title.insntance.NowLoadingScreen.SetActive(true);
+		title.instance.NowLoadingScreen.SetActive(true);
 		LoadedFunction = LF;
 		if(!LoadedPrefab){
 			StartCoroutine(FirstLoad());
@@ -47,7 +47,7 @@ public class UILoader : MonoBehaviour {
 		rect.anchoredPosition = new Vector2(0,0);
 		rect.sizeDelta = new Vector2(0,0);
 		if(LoadedFunction != null) LoadedFunction();
-		title.insntance.NowLoadingScreen.SetActive(false);
+		title.instance.NowLoadingScreen.SetActive(false);
 
 	}
 }

@@ -34,6 +34,6 @@ public class HeroGrid : MonoBehaviour {
 
 	public void OnOpenDeck()
 	{
-		title.insntance.OpenDefaultCards(ThisMaster);
+		title.instance.OpenDefaultCards(ThisMaster);
 	}
 }

@@ -8,7 +8,7 @@ using LitJson;
 
 public class title : MonoBehaviour {
 
-	public static title insntance;
+	public static title instance;
 
 	public bool EndingScene;
 
@@ -86,7 +86,7 @@ public class title : MonoBehaviour {
         if (GameData.instance == null) {
             Application.LoadLevel("init");
         }
-		insntance = this;
+		instance = this;
 	}
 
 	void Start () {

@@ -70,7 +70,7 @@ public class TitleTests {
 	[Fact]
 	public void DeckLoadsThePanelAndTapsMoveCardsBetweenStockAndChosen () {
 		using (Game g = new Game ()) {
-			Seen loading = title.insntance.NowLoadingScreen.AddComponent<Seen> ();
+			Seen loading = title.instance.NowLoadingScreen.AddComponent<Seen> ();
 			string screen = g.Do ("send title OpenPrepare");
 			Assert.Equal (1, loading.Enabled);
 			Assert.False (loading.gameObject.activeSelf);
@@ -195,11 +195,11 @@ public class TitleTests {
 	public void ConfigVolumesAreHeardAndKeptAfterClose () {
 		using (Game g = new Game ()) {
 			g.Do ("set BGMSlider 0.5", "send title SetBGMVolume BGMSlider", "set SESlider 0.25", "send title SetSEVolume SESlider", "send title CloseConfig");
-			Assert.Equal (0.5f, title.insntance.GetComponent<AudioSource> ().volume);
+			Assert.Equal (0.5f, title.instance.GetComponent<AudioSource> ().volume);
 			Assert.EndsWith ("[sound] SECancel volume 0.25", g.Output.ToString ().TrimEnd ());
 			g.Restart ();
-			Assert.Equal (0.5f, title.insntance.BGMSlider.value);
-			Assert.Equal (0.25f, title.insntance.SESlider.value);
+			Assert.Equal (0.5f, title.instance.BGMSlider.value);
+			Assert.Equal (0.25f, title.instance.SESlider.value);
 		}
 	}
 
