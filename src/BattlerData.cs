@@ -350,7 +350,7 @@ public class BattlerData : MonoBehaviour {
 			HealRate *= Useful.IntPow (2, CountHands ("C3000102"));
 		}
 		//覚醒(HP50%以下)
-		if (CountHands ("C3000103") > 0 && HP <= Mathf.FloorToInt ((float)MaxHP * 0.5f)) {
+		if (CountHands ("C3000103") > 0 && HP <= Mathf.FloorToInt (MaxHP * 0.5f)) {
 			AttackRate *= Useful.IntPow (3, CountHands ("C3000103"));
 			MagicRate *= Useful.IntPow (3, CountHands ("C3000103"));
 			GuardRate *= Useful.IntPow (3, CountHands ("C3000103"));

@@ -139,8 +139,8 @@ public class Card : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, I
 	public void OnPointerExit(PointerEventData eventData)
 	{
 		if(BattleData.instance != null && Input.GetMouseButton (0) && ThisType == Types.USE_CARD && BattleData.instance.Controllable){
-			if(eventData.position.y <= (float)Screen.height * 0.07f) SetLockCard();
-			if(eventData.position.y >= (float)Screen.height * 0.28f) SetUnLockCard();
+			if(eventData.position.y <= Screen.height * 0.07f) SetLockCard();
+			if(eventData.position.y >= Screen.height * 0.28f) SetUnLockCard();
 
 		}
 	}

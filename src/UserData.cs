@@ -119,11 +119,11 @@ public class UserData : MonoBehaviour {
 	public float BGMVolume()
 	{
 		// Volumes are stored as 0 to 100, 100 after Reset; 50 gives 0.5.
-		return (float)Data.BGMVolume / 100f;
+		return Data.BGMVolume / 100f;
 	}
 	public float SEVolume()
 	{
-		return (float)Data.SEVolume / 100f;
+		return Data.SEVolume / 100f;
 	}
 
 	public int ThisPlayCost(DungeonMaster Target = null)

@@ -23,7 +23,7 @@ public class title : MonoBehaviour {
 	public GameObject EmptyEnemyIconPrefab;
 
 
-	[Header ("Target GameObjcets")]
+	[Header ("Target GameObjects")]
 	public GameObject NowLoadingScreen;
 	public Text LblGold;
 	public Text LblCost;
@@ -207,7 +207,7 @@ public class title : MonoBehaviour {
 		Useful.RemoveAllChildren (DictList.gameObject);
 		DictPanel.SetActive (true);
 		int CardsNum = Masters.instance.Cards.Length;
-		int RowsNum = (int) Mathf.CeilToInt (CardsNum / 8f) + 1;
+		int RowsNum = Mathf.CeilToInt (CardsNum / 8f) + 1;
 		DictList.GetComponent<RectTransform> ().sizeDelta = new Vector2 (700, RowsNum * 107);
 		DictList.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (350, -RowsNum * 53.5f);
 
@@ -247,7 +247,7 @@ public class title : MonoBehaviour {
 		Useful.RemoveAllChildren (EnemyDictList.gameObject);
 		EnemyDictPanel.SetActive (true);
 		int EnemyNum = Masters.instance.Enemys.Length;
-		int RowsNum = (int) Mathf.CeilToInt (EnemyNum / 7f) + 1;
+		int RowsNum = Mathf.CeilToInt (EnemyNum / 7f) + 1;
 		EnemyDictList.GetComponent<RectTransform> ().sizeDelta = new Vector2 (700, RowsNum * 100);
 		EnemyDictList.GetComponent<RectTransform> ().anchoredPosition = new Vector2 (350, -RowsNum * 50);
 
