@@ -334,10 +334,10 @@ public class BattlerData : MonoBehaviour {
 			m2 *= Useful.IntPow(3, CountEquip("C5000006"));
 		}
 		if(m2 < m3) {
-			m2 = 2147483647;
+			m2 = int.MaxValue;
 		}
 		EquipsRemoved = false;
-		MaxHP = m2 > 2.147483647E+09 ? int.MaxValue : (int)m2;
+		MaxHP = m2 > int.MaxValue ? int.MaxValue : (int)m2;
 		MaxHP = Useful.IntRange(10, MaxHP, MaxHP);
 		if (m != MaxHP)
 			HP = Useful.IntRange(1, HP + MaxHP - m, MaxHP);

@@ -55,7 +55,7 @@ public class GameData : MonoBehaviour {
 
 	private void LoadUser(){
 		UserData.instance.Reset ();
-		string _UserData = Useful.LoadJson("userdata");
+		string _UserData = Useful.LoadJson(UserData.SAVEPATH);
 		if (_UserData != null) {
 			UserData.instance.Data = JsonMapper.ToObject<UserData.StoredData> (_UserData);
 		}
@@ -114,11 +114,11 @@ public class GameData : MonoBehaviour {
 	}
 
 	public void SaveUser(){
-		Useful.SaveJson ("userdata", UserData.instance.Data);
+		Useful.SaveJson (UserData.SAVEPATH, UserData.instance.Data);
 	}
 
 	public void DeleteUser(){
-		Useful.DeleteSave ("userdata");
+		Useful.DeleteSave (UserData.SAVEPATH);
 	}
 	
 	// Update is called once per frame

@@ -40,13 +40,12 @@ public class Useful
 
     public static long Tick()
     {
-        return DateTime.Now.Ticks/10000000;
+        return DateTime.Now.Ticks/TimeSpan.TicksPerSecond;
     }
 
     public static long Tick(DateTime time)
     {
-        var tick = time.Ticks;
-        return tick/10000000;
+        return time.Ticks/TimeSpan.TicksPerSecond;
     }
 
     public static string GenerateKey()
