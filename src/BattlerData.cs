@@ -380,8 +380,7 @@ public class BattlerData : MonoBehaviour {
 			}
 			//麻痺解除
 			if (CountHands("C3000106") > 0 || CountHands("C4000041") > 0) {
-				var h = BattleData.instance.CardHands;
-				foreach (Card c in h.GetComponentsInChildren<Card>()) {
+				foreach (Card c in BattleData.instance.CardHands.GetComponentsInChildren<Card>()) {
 					if (c.ThisCard.Paralyzed) {
 						c.ThisCard.Paralyzed = false;
 						c.Init(c.ThisCard);
@@ -522,13 +521,13 @@ public class BattlerData : MonoBehaviour {
 			var c = PileCards().FirstOrDefault();
 			if (c != null) {
 				c.transform.parent = Hands.transform;
-				c.GetComponent <CardData> ().Paralyzed = false;
+				c.Paralyzed = false;
 				//石化状態なら麻痺させる
 				if (Petrify > 0)
-					c.GetComponent <CardData> ().Paralyzed = true;
-				c.GetComponent <CardData> ().Locked = false;
+					c.Paralyzed = true;
+				c.Locked = false;
 				UserData.instance.AddDict (c.ThisMaster.Data.id);
-				return c.GetComponent <CardData> ();
+				return c;
 			}
 		}
 		return null;
@@ -538,10 +537,7 @@ public class BattlerData : MonoBehaviour {
 	/// </summary>
 	public void ShuffleUsedToPile() {
 		var cs = UsedCards ().Concat(PileCards ()).ToList ();
-		cs = cs.OrderBy((CardData x) => {
-			float i = Random.Range(0f, 1f);
-			return i;
-		}).ToList ();
+		cs = cs.OrderBy((CardData x) => Random.Range(0f, 1f)).ToList ();
 		foreach (var c in cs) {
 			c.transform.parent = Shuffling.transform;
 		}
@@ -555,10 +551,7 @@ public class BattlerData : MonoBehaviour {
 	/// </summary>
 	public void ShufflePile() {
 		var cs = PileCards ().ToList ();
-		cs = cs.OrderBy((CardData x) => {
-			float i = Random.Range(0f, 1f);
-			return i;
-		}).ToList ();
+		cs = cs.OrderBy((CardData x) => Random.Range(0f, 1f)).ToList ();
 		foreach (var c in cs) {
 			c.transform.parent = Shuffling.transform;
 		}
@@ -634,8 +627,7 @@ public class BattlerData : MonoBehaviour {
 			damage = ThisMaster.Data.Dmg1;
 			if(DamageBonus > 0 && damage > 0) {
 				// フロアによるダメージボーナスを付与する
-				var ed = DamageBonus * EnemyTurn(1); 
-				damage += ed;
+				damage += DamageBonus * EnemyTurn(1);
 				damage *= DamageRate;
 			}
 			StartCoroutine (_EnemyAttack (Target, damage, ThisMaster.Data.Add1, ThisMaster.Data.Val1, ThisMaster.IsMagic (1), () => {
@@ -653,8 +645,7 @@ public class BattlerData : MonoBehaviour {
 		if(ActTime2 <= 0 && EnemyTurn(2) > 0) {
 			damage = ThisMaster.Data.Dmg2;
 			if(DamageBonus > 0 && damage > 0){
-				var ed = DamageBonus * EnemyTurn(2); 
-				damage += ed;
+				damage += DamageBonus * EnemyTurn(2);
 				damage *= DamageRate;
 			}
 			StartCoroutine (_EnemyAttack (Target, damage, ThisMaster.Data.Add2, ThisMaster.Data.Val2, ThisMaster.IsMagic (2), () => {
@@ -672,8 +663,7 @@ public class BattlerData : MonoBehaviour {
 		if(ActTime3 <= 0 && EnemyTurn(3) > 0) {
 			damage = ThisMaster.Data.Dmg3;
 			if(DamageBonus > 0 && damage > 0){
-				var ed = DamageBonus * EnemyTurn(3); 
-				damage += ed;
+				damage += DamageBonus * EnemyTurn(3);
 				damage *= DamageRate;
 			}
 			StartCoroutine (_EnemyAttack (Target, damage, ThisMaster.Data.Add3, ThisMaster.Data.Val3, ThisMaster.IsMagic (3), () => {
@@ -1630,12 +1620,11 @@ public class BattlerData : MonoBehaviour {
 		if (Bleed > 0) {
 			MagicDamaged (amount);
 		} else {
-			double m = HP;
-			m = Useful.IntRange (0, HP + amount, MaxHP);
+			double NewHP = Useful.IntRange (0, HP + amount, MaxHP);
 			BattleData.instance.AddBattleLog (ThisName() + " HP +" + amount, ThisName() + " HP +" + amount);
-			if (m < HP)
-				m = MaxHP;
-			HP = (int)m;
+			if (NewHP < HP)
+				NewHP = MaxHP;
+			HP = (int)NewHP;
 			//ポップアップを出す
 			Popup ("<color=#00FF00>+" + amount + "</color>");
 		}
