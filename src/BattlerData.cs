@@ -126,8 +126,8 @@ public class BattlerData : MonoBehaviour {
 		AttackRate = MagicRate = 1;
 		Heal = HealBase = 0;
 		HealRate = 1;
-		int m = MaxHP;
-		double m2 = 10;
+		int OldMaxHP = MaxHP;
+		double NewMaxHP = 10;
 		//直前のガード値を引き継ぐ
 		if (CountLastPlayed("C2000017") > 0 && LastGuard > 0) {
 			Guard = LastGuard;
@@ -309,38 +309,38 @@ public class BattlerData : MonoBehaviour {
 		}
 
 		//HPを増やすモノ
-		m2 += CountEquip("C1000003") * 6;
-		m2 += CountEquip("C1000004") * 1;
-		m2 += CountEquip("C1000005") * 2;
-		m2 += CountEquip("C2000003") * 12;
-		m2 += CountEquip("C2000004") * 3;
-		m2 += CountEquip("C2000005") * 2;
-		m2 += CountEquip("C2000006") * 2;
-		m2 += CountEquip("C1000006") * 1;
-		m2 += CountEquip("C3000006") * 6;
-		m2 += CountEquip("C3000003") * 16;
-		m2 += CountEquip("C3000004") * 5;
-		m2 += CountEquip("C3000005") * 5;
-		m2 += CountEquip("C4000003") * 24;
-		m2 += CountEquip("C4000004") * 7;
-		m2 += CountEquip("C5000110") * 30;
-		m2 += CountEquip("C5000114") * 50;
+		NewMaxHP += CountEquip("C1000003") * 6;
+		NewMaxHP += CountEquip("C1000004") * 1;
+		NewMaxHP += CountEquip("C1000005") * 2;
+		NewMaxHP += CountEquip("C2000003") * 12;
+		NewMaxHP += CountEquip("C2000004") * 3;
+		NewMaxHP += CountEquip("C2000005") * 2;
+		NewMaxHP += CountEquip("C2000006") * 2;
+		NewMaxHP += CountEquip("C1000006") * 1;
+		NewMaxHP += CountEquip("C3000006") * 6;
+		NewMaxHP += CountEquip("C3000003") * 16;
+		NewMaxHP += CountEquip("C3000004") * 5;
+		NewMaxHP += CountEquip("C3000005") * 5;
+		NewMaxHP += CountEquip("C4000003") * 24;
+		NewMaxHP += CountEquip("C4000004") * 7;
+		NewMaxHP += CountEquip("C5000110") * 30;
+		NewMaxHP += CountEquip("C5000114") * 50;
 		// 生命力強化魔法
-		double m3 = m2;
+		double BaseMaxHP = NewMaxHP;
 		if(CountEquip("C3000032") > 0) {
-			m2 *= Useful.IntPow(2, CountEquip("C3000032"));
+			NewMaxHP *= Useful.IntPow(2, CountEquip("C3000032"));
 		}
 		if(CountEquip("C5000006") > 0) {
-			m2 *= Useful.IntPow(3, CountEquip("C5000006"));
+			NewMaxHP *= Useful.IntPow(3, CountEquip("C5000006"));
 		}
-		if(m2 < m3) {
-			m2 = int.MaxValue;
+		if(NewMaxHP < BaseMaxHP) {
+			NewMaxHP = int.MaxValue;
 		}
 		EquipsRemoved = false;
-		MaxHP = m2 > int.MaxValue ? int.MaxValue : (int)m2;
+		MaxHP = NewMaxHP > int.MaxValue ? int.MaxValue : (int)NewMaxHP;
 		MaxHP = Useful.IntRange(10, MaxHP, MaxHP);
-		if (m != MaxHP)
-			HP = Useful.IntRange(1, HP + MaxHP - m, MaxHP);
+		if (OldMaxHP != MaxHP)
+			HP = Useful.IntRange(1, HP + MaxHP - OldMaxHP, MaxHP);
 		HP = Useful.IntRange(0, HP, MaxHP);
 		//覚醒(HP100%)
 		if (CountHands ("C3000102") > 0 && HP == MaxHP) {
@@ -1544,10 +1544,10 @@ public class BattlerData : MonoBehaviour {
 	}
 
 	public int CountEquip (string id) {
-		int ha = HandCards ().Where (c => { return c.ThisMaster.Data.id == id; }).Count ();
+		int hand = HandCards ().Where (c => { return c.ThisMaster.Data.id == id; }).Count ();
 		int pile = PileCards ().Where (c => { return c.ThisMaster.Data.id == id; }).Count ();
 		int used = UsedCards ().Where (c => { return c.ThisMaster.Data.id == id; }).Count ();
-		return ha + pile + used;
+		return hand + pile + used;
 	}
 
 	public int CountHands (string id) {
